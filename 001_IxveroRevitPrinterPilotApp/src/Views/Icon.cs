@@ -1,0 +1,10 @@
+namespace Ixvero.RevitPrinter.PilotApp.Views
+{
+    /// <summary>
+    /// Icons a message box can show.
+    /// </summary>
+    public enum Icon
+    {
+        WarningIcon
+    }
+}

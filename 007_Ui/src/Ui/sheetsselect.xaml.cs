@@ -1,0 +1,17 @@
+namespace Ui;
+
+using Contracts;
+using System.Runtime.ExceptionServices;
+using UiLib;
+
+/// <summary>
+/// Interaction logic for SheetsSelect.xaml
+/// </summary>
+public partial class SheetsSelect : System.Windows.Controls.UserControl
+{
+    public SheetsSelect()
+    {
+        // Must run before SheetsProgressBar or DwgProgressBar are used; both stay null until then.
+        InitializeComponent();
+    }
+}
