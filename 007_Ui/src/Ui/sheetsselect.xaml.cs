@@ -1,8 +1,8 @@
 namespace Ui;
 
-using Contracts;
+using Ixvero.RevitPrinter.Contracts;
 using System.Runtime.ExceptionServices;
-using UiLib;
+using Ixvero.RevitPrinter.UiLib;
 
 /// <summary>
 /// Interaction logic for SheetsSelect.xaml

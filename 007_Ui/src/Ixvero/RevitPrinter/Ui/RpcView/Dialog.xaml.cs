@@ -70,11 +70,11 @@ namespace Ixvero.RevitPrinter.Ui.RpcView
         {
             switch (ToClientType(port))
             {
-                case ClientType.Pilot:
+                case ClientType.Ice:
                     Image = Images.PilotIceImage;
                     FullName = "Pilot-Ice";
                     break;
-                case ClientType.Enterprise:
+                case ClientType.IceEnterprise:
                     Image = Images.PilotIceEnterpriseImage;
                     FullName = "Pilot-ice Enterprise";
                     break;
@@ -86,7 +86,7 @@ namespace Ixvero.RevitPrinter.Ui.RpcView
                     Image = Images.PilotIceImage;
                     FullName = "Pilot-ice Ecm";
                     break;
-                case ClientType.Bim360:
+                case ClientType.Bim:
                     Image = Images.PilotIceBimImage;
                     FullName = "Pilot-ice Bim";
                     break;
@@ -111,13 +111,13 @@ namespace Ixvero.RevitPrinter.Ui.RpcView
         {
             switch (port)
             {
-                case 48151: return ClientType.Pilot;
-                case 48152: return ClientType.Enterprise;
+                case 48151: return ClientType.Ice;
+                case 48152: return ClientType.IceEnterprise;
                 case 48153: return ClientType.ThreeDStorage;
                 case 48154: return ClientType.Ecm;
-                case 48155: return ClientType.Bim360;
+                case 48155: return ClientType.Bim;
                 default:
-                    return ClientType.Pilot;
+                    return ClientType.Ice;
             }
         }
     }

@@ -72,11 +72,11 @@ namespace Ixvero.RevitPrinter.Ui.SheetSelect
             if (!hasAvailableXps)
                 return "Поддерживаемый принтер не найден.";
 
-            // States other than NotConfigured and Invalid all read as configured printers being
+            // States other than MissingOrEmpty and Invalid all read as configured printers being
             // unavailable.
             switch (configurationState)
             {
-                case PrintTargetConfigurationState.NotConfigured:
+                case PrintTargetConfigurationState.MissingOrEmpty:
                     return "PDF-принтеры не настроены. Будет использован Pilot XPS.";
                 case PrintTargetConfigurationState.Invalid:
                     return "Ошибка конфигурации PDF-принтеров. Будет использован Pilot XPS.";
