@@ -4,6 +4,8 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using HttpServer;
+using Ixvero.RevitPrinter.RevitApp;
+using Microsoft.Extensions.Logging;
 using Ixvero.RevitPrinter.Contracts;
 using Microsoft.Extensions.Logging.Abstractions;
 using Newtonsoft.Json.Linq;
@@ -91,22 +93,37 @@ namespace Tests
     public class PilotHttpClientTests
     {
 
+        /// <summary>
+        /// One test, as the hosts it starts leave connections in TIME_WAIT on their ports, which
+        /// Mono lists as listeners: the cases without a listener come first.
+        /// </summary>
         [Fact]
-        public void SendToPilotThrowsWithoutListenerAndSendsToTheListeningHost()
+        public void SendingFindsTheListeningHostAndFailsWithoutOne()
         {
+            var project = PluginApiHostTests.TwoSheets();
+            project.Sheets[1].DwgPath = @"0\A102.dwg";
             var client = new PilotHttpClient(new PortPicker(48153), NullLogger<PilotHttpClient>.Instance);
-            Assert.Throws<InvalidOperationException>(() => client.SendToPilot(PluginApiHostTests.TwoSheets()));
+            var logger = new ListLogger<WcfWrapper>();
+            var wrapper = new WcfWrapper(client, logger);
+
+            Assert.Throws<InvalidOperationException>(() => client.SendToPilot(project));
+            wrapper.Send(project);
+            Assert.Equal(LogLevel.Error, Assert.Single(logger.Entries).Level);
 
             var model = new RecordingAppModel();
             using (var host = new PluginApiHost("http://localhost:48153", model))
             {
                 host.Start();
-                client.SendToPilot(PluginApiHostTests.TwoSheets());
+                client.SendToPilot(project);
+                wrapper.Send(project);
             }
 
-            var received = Assert.Single(model.Received);
-            Assert.Equal(2, received.Sheets.Count);
-            Assert.Equal("2.pdf", received.Sheets[1].PrintedPath);
+            Assert.Equal(2, model.Received.Count);
+            Assert.Equal(new[] { "1", "2" }, model.Received[0].Sheets.ConvertAll(s => s.SheetNumber));
+            var sent = model.Received[1].Sheets[1];
+            Assert.Equal("2.pdf", sent.PrintedPath);
+            Assert.Equal(@"0\A102.dwg", sent.DwgPath);
+            Assert.Single(logger.Entries);
         }
     }
 }

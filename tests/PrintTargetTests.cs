@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class PrintTargetTests
+    public class PrintTargetTests : TempFolderTest
     {
         private static PdfPrintTargetConfiguration Single(string name, string printer)
             => new PdfPrintTargetConfiguration { Name = name, PrinterName = printer };
@@ -64,32 +64,23 @@ namespace Tests
         [Fact]
         public void JsonStoreLoadsTargetsAndNamesTheFileOnFailure()
         {
-            var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(folder);
-            var file = Path.Combine(folder, "targets.json");
-            try
-            {
-                Assert.Empty(new JsonPrintTargetConfigurationStore(file).Load().PdfTargets);
-                Assert.Empty(new JsonPrintTargetConfigurationStore(Path.Combine(folder, "no", "t.json")).Load().PdfTargets);
+            var file = Path.Combine(Folder, "targets.json");
+            Assert.Empty(new JsonPrintTargetConfigurationStore(file).Load().PdfTargets);
+            Assert.Empty(new JsonPrintTargetConfigurationStore(Path.Combine(Folder, "no", "t.json")).Load().PdfTargets);
 
-                foreach (var text in new[] { "{ not json", "null", "{\"PdfTargets\":[{\"Name\":\"a\"}]}" })
-                {
-                    File.WriteAllText(file, text);
-                    var error = Assert.Throws<PrintTargetConfigurationException>(() => new JsonPrintTargetConfigurationStore(file).Load());
-                    Assert.Equal(file, error.ConfigurationPath);
-                    Assert.Contains(file, error.Message);
-                }
-
-                File.WriteAllText(file, "{\"PdfTargets\":[{\"Name\":\"Plans\",\"PortraitPrinterName\":\"clawPDF-v\",\"LandscapePrinterName\":\"clawPDF-h\"}]}");
-                var target = Assert.Single(new JsonPrintTargetConfigurationStore(file).Load().PdfTargets);
-                Assert.Equal("Plans", target.Name);
-                Assert.Equal("clawPDF-h", target.LandscapePrinterName);
-                Assert.Null(target.PrinterName);
-            }
-            finally
+            foreach (var text in new[] { "{ not json", "null", "{\"PdfTargets\":[{\"Name\":\"a\"}]}" })
             {
-                Directory.Delete(folder, true);
+                File.WriteAllText(file, text);
+                var error = Assert.Throws<PrintTargetConfigurationException>(() => new JsonPrintTargetConfigurationStore(file).Load());
+                Assert.Equal(file, error.ConfigurationPath);
+                Assert.Contains(file, error.Message);
             }
+
+            File.WriteAllText(file, "{\"PdfTargets\":[{\"Name\":\"Plans\",\"PortraitPrinterName\":\"clawPDF-v\",\"LandscapePrinterName\":\"clawPDF-h\"}]}");
+            var target = Assert.Single(new JsonPrintTargetConfigurationStore(file).Load().PdfTargets);
+            Assert.Equal("Plans", target.Name);
+            Assert.Equal("clawPDF-h", target.LandscapePrinterName);
+            Assert.Null(target.PrinterName);
         }
 
         [Fact]

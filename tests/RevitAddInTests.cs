@@ -10,14 +10,8 @@ using Xunit;
 
 namespace Tests
 {
-    public class RevitAddInTests : IDisposable
+    public class RevitAddInTests : TempFolderTest
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-
-        public RevitAddInTests() => Directory.CreateDirectory(_folder);
-
-        public void Dispose() => Directory.Delete(_folder, true);
-
         [Fact]
         public void ParseTitleBlocksGivesOneEntryPerTitleBlockWithFoldersAndParameters()
         {
@@ -44,7 +38,7 @@ namespace Tests
                 var doc = RevitModel.TwoSheets("Стандарт");
                 var project = new SheetsParser(doc).ParseTitleBlocks();
                 var printed = project.Sheets.Select(s => new PrintedSheet("", s.TitleBlockId + ".pdf", true, s.TitleBlockId));
-                var folder = Path.Combine(_folder, setup ?? "default");
+                var folder = Path.Combine(Folder, setup ?? "default");
                 Directory.CreateDirectory(folder);
 
                 new ExportDwg(RevitModel.Context(doc), NullLogger<ExportDwg>.Instance).Export(project, printed, folder, setup, default);
@@ -61,7 +55,7 @@ namespace Tests
         [Fact]
         public void UserSettingsRoundTripAndCorruptFileGivesDefaults()
         {
-            var file = Path.Combine(_folder, "settings", "user-settings.json");
+            var file = Path.Combine(Folder, "settings", "user-settings.json");
             var store = new JsonUserSettingsStore(file);
             Assert.Equal("", store.Load().ExportOption);
 

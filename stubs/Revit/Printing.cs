@@ -145,7 +145,6 @@ namespace Autodesk.Revit.DB
         {
             _document = document;
             PrintSetup = new PrintSetup(document);
-            PrinterName = new PrinterSettings().PrinterName;
         }
 
         public string PrinterName { get; private set; }

@@ -1,6 +1,6 @@
 // Plain stand-in for the Revit API's UI side (Autodesk.Revit.UI, .Attributes), written from the
 // add-in's calls only: ribbon objects that record what is added, command data over a document,
-// and a TaskDialog that answers with its default button, as no user is there to click.
+// and a TaskDialog that answers without a user: with its default button unless told otherwise.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -134,16 +134,16 @@ namespace Autodesk.Revit.UI
 
     public class PulldownButton : RibbonItem
     {
-        private readonly List<PushButton> _buttons = new List<PushButton>();
-
         internal PulldownButton(PulldownButtonData data) : base(data)
         {
         }
 
+        internal List<PushButton> Buttons { get; } = new List<PushButton>();
+
         public PushButton AddPushButton(PushButtonData data)
         {
             var button = new PushButton(data);
-            _buttons.Add(button);
+            Buttons.Add(button);
             return button;
         }
     }
@@ -173,16 +173,17 @@ namespace Autodesk.Revit.UI
 
     public class UIControlledApplication
     {
-        private readonly Dictionary<string, List<RibbonPanel>> _tabs = new Dictionary<string, List<RibbonPanel>>();
+        /// <summary>The tabs and their panels, for the host to show what was added.</summary>
+        internal Dictionary<string, List<RibbonPanel>> Tabs { get; } = new Dictionary<string, List<RibbonPanel>>();
 
         public void CreateRibbonTab(string tabName)
         {
-            if (_tabs.ContainsKey(tabName))
+            if (Tabs.ContainsKey(tabName))
             {
                 throw new ArgumentException("The tab already exists.", nameof(tabName));
             }
 
-            _tabs[tabName] = new List<RibbonPanel>();
+            Tabs[tabName] = new List<RibbonPanel>();
         }
 
         public RibbonPanel CreateRibbonPanel(string tabName, string panelName)
@@ -193,11 +194,11 @@ namespace Autodesk.Revit.UI
             }
 
             var panel = new RibbonPanel(panelName);
-            _tabs[tabName].Add(panel);
+            Tabs[tabName].Add(panel);
             return panel;
         }
 
-        public List<RibbonPanel> GetRibbonPanels(string tabName) => _tabs[tabName].ToList();
+        public List<RibbonPanel> GetRibbonPanels(string tabName) => Tabs[tabName].ToList();
     }
 
     [Flags]
@@ -236,6 +237,9 @@ namespace Autodesk.Revit.UI
     {
         public TaskDialog(string title) => Title = title;
 
+        /// <summary>Answers each dialog in place of a user; a host or test may set another answer.</summary>
+        public static Func<TaskDialog, TaskDialogResult> Answer { get; set; } = dialog => dialog.DefaultButton;
+
         public string Title { get; }
 
         public string MainInstruction { get; set; }
@@ -254,8 +258,9 @@ namespace Autodesk.Revit.UI
 
         public TaskDialogResult Show()
         {
-            Console.WriteLine($"{Title}: {MainInstruction} {MainContent} -> {DefaultButton}");
-            return DefaultButton;
+            var result = Answer(this);
+            Console.WriteLine($"{Title}: {MainInstruction} {MainContent} -> {result}");
+            return result;
         }
 
         public bool WasExtraCheckBoxChecked() => false;
