@@ -1,8 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Ixvero.RevitPrinter.PilotApp.ParametersSettings.Models;
-using Ixvero.RevitPrinter.PilotApp.ParametersSettings.View;
-using ModDocSet.ListOfSheets;
 
 namespace Ixvero.RevitPrinter.PilotApp.ParametersSettings
 {

@@ -10,7 +10,7 @@ namespace Ixvero.RevitPrinter.PilotApp.Services
     /// </summary>
     public class GraphicLayerService : IGraphicLayerElement
     {
-        public Guid ElementId { get; }
+        public Guid ElementId { get; set; }
 
         public VerticalAlignment VerticalAlignment { get; set; }
 

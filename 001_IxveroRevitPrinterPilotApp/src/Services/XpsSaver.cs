@@ -16,6 +16,7 @@ using Ascon.Pilot.SDK;
 using NLog;
 
 using Forms = System.Windows.Forms;
+using IDataObject = Ascon.Pilot.SDK.IDataObject;
 
 
 // ReSharper disable LocalizableElement
@@ -543,12 +544,12 @@ namespace Ixvero.RevitPrinter.PilotApp.Services
                 streamWriter.Write(x.ToString());
                 streamWriter.Flush();
 
-                var glElement = new GraphicLayerElement()
+                var glElement = new GraphicLayerService()
                 {
                     ElementId = Guid.NewGuid()
                 };
 
-                var serializer = new XmlSerializer(typeof(GraphicLayerElement));
+                var serializer = new XmlSerializer(typeof(GraphicLayerService));
                 
                 using (var tmpstream = new MemoryStream())
                 {

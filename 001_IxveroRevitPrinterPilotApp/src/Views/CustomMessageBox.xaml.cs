@@ -30,7 +30,7 @@ namespace Ixvero.RevitPrinter.PilotApp.Views
             InitializeComponent();
             TextBlockTitle.Text = title;
             TextBlockContent.Text = content;
-            ImageIcon.Source = icon == Icon.Warning
+            ImageIcon.Source = icon == Icon.WarningIcon
                                    ? Icons.Instance.WarningIcon
                                    : Icons.Instance.InfoIcon;
         }
