@@ -106,6 +106,13 @@ namespace Tests
             var logger = new ListLogger<WcfWrapper>();
             var wrapper = new WcfWrapper(client, logger);
 
+            // TIME_WAIT connections left by an earlier run clear within a minute.
+            var deadline = DateTime.UtcNow.AddSeconds(70);
+            while (PilotHttpClient.GetActivePilotServices().Count > 0 && DateTime.UtcNow < deadline)
+            {
+                System.Threading.Thread.Sleep(500);
+            }
+
             Assert.Throws<InvalidOperationException>(() => client.SendToPilot(project));
             wrapper.Send(project);
             Assert.Equal(LogLevel.Error, Assert.Single(logger.Entries).Level);
