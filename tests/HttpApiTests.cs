@@ -92,7 +92,6 @@ namespace Tests
     [Collection("PilotPorts")]
     public class PilotHttpClientTests
     {
-
         /// <summary>
         /// One test, as the hosts it starts leave connections in TIME_WAIT on their ports, which
         /// Mono lists as listeners: the cases without a listener come first.

@@ -7,7 +7,6 @@ using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Web.Http;
-using System.Web.Http.Controllers;
 using System.Web.Http.Dispatcher;
 
 namespace Owin
@@ -20,23 +19,33 @@ namespace Owin
     {
         public static IAppBuilder UseWebApi(this IAppBuilder app, HttpConfiguration configuration)
         {
-            // Web API looks for controllers in every loaded assembly; under Mono a type built on
-            // WPF fails to load there, and is passed over like any type that is no controller.
-            configuration.Services.Replace(typeof(IHttpControllerTypeResolver), new DefaultHttpControllerTypeResolver(IsController));
+            configuration.Services.Replace(typeof(IHttpControllerTypeResolver), new LoadableControllerTypeResolver());
             ((Microsoft.Owin.Hosting.WebApp)app).Server = new HttpServer(configuration);
             return app;
         }
 
-        private static bool IsController(Type type)
+        /// <summary>
+        /// Web API looks for controllers in every loaded assembly; under Mono a type built on WPF
+        /// fails to load there, and is passed over like any type that is no controller.
+        /// </summary>
+        private sealed class LoadableControllerTypeResolver : DefaultHttpControllerTypeResolver
         {
-            try
+            private readonly Predicate<Type> _isController;
+
+            public LoadableControllerTypeResolver() => _isController = base.IsControllerTypePredicate;
+
+            protected override Predicate<Type> IsControllerTypePredicate => IsLoadableController;
+
+            private bool IsLoadableController(Type type)
             {
-                return type.IsClass && type.IsVisible && !type.IsAbstract && typeof(IHttpController).IsAssignableFrom(type)
-                    && type.Name.Length > "Controller".Length && type.Name.EndsWith("Controller", StringComparison.OrdinalIgnoreCase);
-            }
-            catch (TypeLoadException)
-            {
-                return false;
+                try
+                {
+                    return _isController(type);
+                }
+                catch (TypeLoadException)
+                {
+                    return false;
+                }
             }
         }
     }
