@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
+using Autodesk.Revit.UI;
 using HttpServer;
 using Ixvero.RevitPrinter.RevitApp;
 using Microsoft.Extensions.Logging;
@@ -113,8 +114,19 @@ namespace Tests
             }
 
             Assert.Throws<InvalidOperationException>(() => client.SendToPilot(project));
-            wrapper.Send(project);
+            var shown = new List<TaskDialog>();
+            TaskDialog.Answer = dialog => { shown.Add(dialog); return dialog.DefaultButton; };
+            try
+            {
+                wrapper.Send(project);
+            }
+            finally
+            {
+                TaskDialog.Answer = dialog => dialog.DefaultButton;
+            }
+
             Assert.Equal(LogLevel.Error, Assert.Single(logger.Entries).Level);
+            Assert.Equal("Не найден сервер Ixvero", Assert.Single(shown).MainContent);
 
             var model = new RecordingAppModel();
             using (var host = new PluginApiHost("http://localhost:48153", model))

@@ -104,6 +104,9 @@ namespace Tests
             order.DownCommand.Execute(null);
             order.DownCommand.Execute(null);
             Assert.Equal(new[] { "0", "8", "4" }, order.GetOrder().Take(3));
+
+            order.SelectedItem = null;
+            Assert.False(order.DownCommand.CanExecute(null));
         }
 
         [Fact]
@@ -134,6 +137,7 @@ namespace Tests
             Assert.Equal("ОН", rule.GetValue(sheet));
             rule.ParamSource = "Другое";
             Assert.Equal("ОН", rule.GetValue(sheet));
+            Assert.Null(new ParamToAttrRule().GetValue(sheet));
 
             Assert.Equal("SheetNo_1", new ParamToAttrRule { ParamName = "Sheet No._1 Лист" }.CheckAttrName());
             Assert.Equal("code", new ParamToAttrRule { ParamName = "Sheet", AttrName = "code" }.CheckAttrName());

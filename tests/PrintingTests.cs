@@ -43,6 +43,20 @@ namespace Tests
                 Assert.StartsWith("clawPDF-v: Разрез, A4 Portrait", File.ReadAllText(printed[1].PrintedPath));
             }
 
+            // Without a folder the file is named in the working folder.
+            var working = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Folder, "working")).FullName;
+            try
+            {
+                var bare = Printer(doc).Print("clawPDF", "", new long[] { 1003 }, default);
+                Assert.Equal("A102 - 1003.pdf", Assert.Single(bare.PrintedSheets).PrintedPath);
+                Assert.True(File.Exists(Path.Combine(Folder, "working", "A102 - 1003.pdf")));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = working;
+            }
+
             Assert.Equal(PrintRange.Select, doc.PrintManager.PrintRange);
             Assert.DoesNotContain(new FilteredElementCollector(doc).OfClass(typeof(PrintSetting)), e => e.Name.Contains(Core2.TemporalPrinterSettingName));
         }

@@ -46,7 +46,7 @@ namespace Tests
                 var paths = project.Sheets.Select(s => s.DwgPath).ToList();
                 Assert.All(paths, p => Assert.True(File.Exists(p)));
                 Assert.Equal(paths[0], paths[1]);
-                Assert.NotEqual(paths[0], paths[2]);
+                Assert.NotEqual(Path.GetDirectoryName(paths[0]), Path.GetDirectoryName(paths[2]));
                 Assert.Equal(2, Directory.GetFiles(folder, "*.dwg", SearchOption.AllDirectories).Length);
                 Assert.Contains("setup: " + (setup ?? "<по умолчанию>"), File.ReadAllText(paths[2]));
             }

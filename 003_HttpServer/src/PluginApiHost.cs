@@ -41,7 +41,8 @@ namespace HttpServer
 
             var services = BuildServices();
             // The provider must exist before WebApp.Start, because the startup lambda runs during
-            // that call and reads this field.
+            // that call and reads this field. One left by a start that failed is disposed first.
+            _serviceProvider?.Dispose();
             _serviceProvider = services.BuildServiceProvider();
 
             _webApp = WebApp.Start(_baseAddress, app =>

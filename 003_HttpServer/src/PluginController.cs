@@ -38,7 +38,7 @@ namespace HttpServer
             // returns.
             serviceHandler.CreateSheets(request);
                       
-            var response = new PostResponse { Success = true, Message = "request.FilePath" };            
+            var response = new PostResponse { Success = true, Message = request.FilePath };            
             return Ok(response);
         }
     }

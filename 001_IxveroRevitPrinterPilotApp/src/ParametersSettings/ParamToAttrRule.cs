@@ -107,11 +107,11 @@ namespace Ixvero.RevitPrinter.PilotApp.ParametersSettings
 			// The source is matched by exact text against the three constants. Any other source
 			// leaves Cache as it was and returns it.
 			if (ParamSource == ProjectInfo)
-				Cache = sheet.Project.Parameters.GetValueOrDefault(ParamName);
+				Cache = sheet.Project.Parameters.GetValueOrDefault(ParamName ?? "");
 			else if (ParamSource == Sheet)
-				Cache = sheet.SheetParameters.GetValueOrDefault(ParamName);
+				Cache = sheet.SheetParameters.GetValueOrDefault(ParamName ?? "");
 			else if (ParamSource == TitleBlock)
-				Cache = sheet.TitleBlockParameters.GetValueOrDefault(ParamName);
+				Cache = sheet.TitleBlockParameters.GetValueOrDefault(ParamName ?? "");
 
 			return Cache;
 		}

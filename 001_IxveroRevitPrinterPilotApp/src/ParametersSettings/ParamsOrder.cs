@@ -56,7 +56,7 @@ namespace Ixvero.RevitPrinter.PilotApp.ParametersSettings
 
 		#region Public
 
-		public ICommand DownCommand => _downCommand ??= new CommandLight(_ => MoveDown(), _ => (SelectedIndex < Count - 1));
+		public ICommand DownCommand => _downCommand ??= new CommandLight(_ => MoveDown(), _ => (SelectedIndex >= 0 && SelectedIndex < Count - 1));
 
 		public string SelectedItem
 		{

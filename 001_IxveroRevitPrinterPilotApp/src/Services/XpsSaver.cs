@@ -554,10 +554,12 @@ namespace Ixvero.RevitPrinter.PilotApp.Services
                 using (var tmpstream = new MemoryStream())
                 {
                     serializer.Serialize(tmpstream, glElement);
+                    tmpstream.Position = 0;
                     objectBuilder.AddFile("PILOT_GRAPHIC_LAYER_ELEMENT_" + glElement.ElementId, tmpstream, DateTime.Now,
                         DateTime.Now, DateTime.Now);
                 }
 
+                memoryStream.Position = 0;
                 objectBuilder.AddFile("PilotTextLabels", memoryStream, DateTime.Now, DateTime.Now, DateTime.Now);
             }
         }
@@ -580,8 +582,9 @@ namespace Ixvero.RevitPrinter.PilotApp.Services
             _logger.Info("legacy log. Setting attributes");
             _logger.Trace("{@}", new { doc.DataObject.Id, sheet.SheetParameters, sheet.Project.Parameters });
             var change = _changesTable.GetLatestNotEmptyChange(sheet, _settings.ParamsOrder);
-            // This appends to the shared _rules list on every sheet. Rules added for earlier
-            // sheets stay in it, and the grouping below keeps only one per attribute name.
+            // Each sheet starts from the configured rules, so change rules added for an earlier
+            // sheet neither reach this one nor pile up in the settings.
+            _rules = new List<ParamToAttrRule>(_settings.Rules);
             GetChangeName_MagicFunction(change);
             foreach (var rule in _rules)
             {

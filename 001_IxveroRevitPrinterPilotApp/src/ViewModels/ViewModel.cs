@@ -284,14 +284,13 @@ namespace Ixvero.RevitPrinter.PilotApp.ViewModels
 
         /// <summary>
         /// Runs on every CanExecute query. Any exception, from reading the clipboard or from
-        /// parsing it, yields false.
+        /// parsing it, yields false, as does text that gives no list (empty or the literal null).
         /// </summary>
         private bool CanPasteJson()
         {
             try
             {
-                JsonConvert.DeserializeObject<List<ParamToAttrRule>>(Clipboard.GetText());
-                return true;
+                return JsonConvert.DeserializeObject<List<ParamToAttrRule>>(Clipboard.GetText()) != null;
             }
             catch
             {
@@ -332,12 +331,14 @@ namespace Ixvero.RevitPrinter.PilotApp.ViewModels
 
         /// <summary>
         /// Replaces all rules with the clipboard list rather than appending to them. The Rules
-        /// setter raises PropertyChanged, which saves, and only then are item handlers attached.
+        /// setter raises PropertyChanged, which saves, and only then are the collection and item
+        /// handlers attached.
         /// </summary>
         private void PasteJson()
         {
             var newRules = JsonConvert.DeserializeObject<List<ParamToAttrRule>>(Clipboard.GetText());
             Rules = new ObservableCollection<ParamToAttrRule>(newRules);
+            Rules.CollectionChanged += SaveJsonOnRulesChanged;
             SubscribeRules();
         }
 

@@ -67,8 +67,9 @@ namespace RpcClient
             PilotHostInfoModel serviceInfo,
             CancellationToken cancellationToken = default)
         {
-            // A new client is created for each send, so the static Http instance is not used here.
-            var client = new HttpClient
+            // A new client is created for each send and disposed after it, so the static Http
+            // instance is not used here.
+            using var client = new HttpClient
             {
                 BaseAddress = new Uri($"http://localhost:{serviceInfo.Port}/api/v1/plugin/save-sheets")
             };

@@ -14,6 +14,7 @@ public static class LoggingBootstrap
     public static Logger Initialize()
     {
         return new LoggerConfiguration()
+            .MinimumLevel.Verbose()
             .WriteTo.File(
                 path: AppPaths.LogsFile,
                 restrictedToMinimumLevel: LogEventLevel.Verbose,

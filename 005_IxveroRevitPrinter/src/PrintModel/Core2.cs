@@ -238,8 +238,10 @@ internal class Core2
         fileName = ReplaceInvalidChars(fileName);
         string filePathWithoutExt = fileName;
 
-        string[] filesInDir =
-            System.IO.Directory.GetFiles(path, fileName + "*", SearchOption.TopDirectoryOnly);
+        // Without a folder there is nothing to list, and the name stays relative.
+        string[] filesInDir = string.IsNullOrEmpty(path)
+            ? new string[0]
+            : System.IO.Directory.GetFiles(path, fileName + "*", SearchOption.TopDirectoryOnly);
 
         IEnumerable<string> fileNames = filesInDir
             .Select(System.IO.Path.GetFileName);
@@ -258,7 +260,7 @@ internal class Core2
         }
 
         string PathWithFileExtension = filePathWithoutExt + "." + fileExtension;
-        string fullFilePath = System.IO.Path.Combine(path, PathWithFileExtension);
+        string fullFilePath = System.IO.Path.Combine(path ?? "", PathWithFileExtension);
         return fullFilePath;
     }
 

@@ -60,6 +60,7 @@ namespace Ixvero.RevitPrinter.RevitApp
                 string folderPath = Path.Combine(tempDwgFolder, i.ToString());
                 _logger.LogInformation("Папка-контейнер для dwg: {dwgFolder}, итерация: {i}", folderPath, i);
                 Directory.CreateDirectory(folderPath);
+                i++;
 
                 // Empty name prefix leaves the file name to Revit's own naming for the sheet.
                 if (doc.Export(folderPath, string.Empty, [(ElementId)sheetElementId], dwgExportOptions))

@@ -1,3 +1,4 @@
+using Autodesk.Revit.UI;
 using Ixvero.RevitPrinter.Contracts;
 using Microsoft.Extensions.Logging;
 using RpcClient;
@@ -10,7 +11,7 @@ namespace Ixvero.RevitPrinter.RevitApp
         private readonly ILogger<WcfWrapper> logger = logger;
 
         /// <summary>
-        /// Swallows every failure after logging, so callers never learn a send failed.
+        /// Logs a failed send and tells the user in a dialog; the caller goes on as before.
         /// </summary>
         public void Send(ProjectParseResponse data)
         {
@@ -21,6 +22,8 @@ namespace Ixvero.RevitPrinter.RevitApp
             catch (Exception ex)
             {
                 logger.LogError(ex, "Sending error");
+                using var td = new TaskDialog("Ошибка отправки") { MainInstruction = "Листы не отправлены в Pilot", MainContent = ex.Message };
+                td.Show();
             }
         }
     }

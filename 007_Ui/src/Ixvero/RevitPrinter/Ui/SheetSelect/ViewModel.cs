@@ -317,11 +317,11 @@ namespace Ixvero.RevitPrinter.Ui.SheetSelect
             var node = new Node("Список листов", NodeType.Head, null) { IsExpanded = true };
             var sheetParseResponses = sheets.ToList();
             // Sorts by the last folder level first and the first level last; OrderBy is stable, so
-            // the result is ordered by the whole folder path. This assumes every sheet has at
-            // least as many folder levels as the first sheet, or indexing Folders[i] throws.
+            // the result is ordered by the whole folder path. A sheet without level i sorts first
+            // at that level.
             for (int i = sheets.First().Folders.Count - 1; i > -1; i--)
             {
-                sheetParseResponses = sheetParseResponses.OrderBy(x => x.Folders[i]).ToList();
+                sheetParseResponses = sheetParseResponses.OrderBy(x => x.Folders.ElementAtOrDefault(i)).ToList();
             }
 
 
