@@ -569,7 +569,6 @@ namespace Ixvero.RevitPrinter.PilotApp.Services
             _logger.Info("legacy log. Getting settings");
             _logger.Trace("{@}", settings);
             _settings = settings;
-            _rules = _settings.Rules;
             // Defaults to "document" when the settings do not name a type.
             _documentTypeName = _settings.ObjectType ?? "document";
             _changesTable = _settings.ChangesTable;
