@@ -58,7 +58,7 @@ namespace Tests
             }
 
             Assert.Equal(PrintRange.Select, doc.PrintManager.PrintRange);
-            Assert.DoesNotContain(new FilteredElementCollector(doc).OfClass(typeof(PrintSetting)), e => e.Name.Contains(Core2.TemporalPrinterSettingName));
+            Assert.DoesNotContain(new FilteredElementCollector(doc).OfClass(typeof(PrintSetting)), e => e.Name.Contains(Core2.TemporaryPrintSettingName));
         }
 
         [Fact]

@@ -8,6 +8,6 @@ namespace Ixvero.RevitPrinter.Contracts
         /// Sheets are passed by their long ids, and the token allows printing to be cancelled.
         /// </summary>
         PrintSheetsResult Print(string printerName, string folderPath, IEnumerable<long> sheets, System.Threading.CancellationToken ct);
-        List<string> GetAvalablePrinters();
+        List<string> GetAvailablePrinters();
     }
 }

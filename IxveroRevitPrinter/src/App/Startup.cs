@@ -20,7 +20,7 @@ namespace Ixvero.RevitPrinter.App
             // dispose: false leaves the static Log.Logger alive when the provider is disposed.
             services.AddLogging(b => b.ClearProviders().AddSerilog(dispose: false));
 
-            if (window == true)
+            if (window)
             {
                 services.AddTransient(typeof(ILoggerAdapter<>), typeof(LoggerAdapter<>));
                 // Singleton within this container only; each command run builds a new container

@@ -78,8 +78,6 @@ public class Core
         {
             titleBlockWrappers.Count();
 
-            int index = 0;
-
             const string clawPdf = "clawPDF";
             // Exact, case-sensitive match: only the name "clawPDF" takes the grouped path; every
             // other name prints on the printer as given.
@@ -95,22 +93,20 @@ public class Core
                 foreach (IGrouping<bool, TitleBlockWrapper> printerTitleBlock in printerTitleBlocks)
                 {
                     string printer = printerTitleBlock.Key ? clawPdf + "-h" : clawPdf + "-v";
-                    PrintManager pm3 = PresetPrintManager(printer);
+                    PrintManager groupPrintManager = PresetPrintManager(printer);
 
-                    var core = new Core2(_defaultPrintFolder, new PrinterSettings { PrinterName = printer }, _document, _logger);
-                    if (!core.IsValid())
+                    var groupSheetPrinter = new Core2(_defaultPrintFolder, new PrinterSettings { PrinterName = printer }, _document, _logger);
+                    if (!groupSheetPrinter.IsValid())
                     {
                         _logger.LogWarning("Printer settings are invalid");
                     }
                     foreach (TitleBlockWrapper titleBlock in printerTitleBlock)
                     {
-                        PrintSheetResult printResult = core.PrintSheet(titleBlock, path, pm3);
-
-                        bool? isSuccess = printResult.IsSuccess;
+                        PrintSheetResult printResult = groupSheetPrinter.PrintSheet(titleBlock, path, groupPrintManager);
 
                         // Only a definite success waits for the file; a failed or unset result is
                         // recorded at once.
-                        if (isSuccess.HasValue && isSuccess.Value)
+                        if (printResult.IsSuccess == true)
                         {
                             // The one-minute wait throws TimeoutException, which the catch below
                             // does not handle, so a stalled PDF ends the whole run after the
@@ -122,25 +118,23 @@ public class Core
                         // Cancellation is checked only after a sheet is recorded, so the current
                         // sheet always finishes before the run stops.
                         cancellationToken.ThrowIfCancellationRequested();
-                        index++;
                     }
                 }
 
                 return handler;
             }
 
-            PrintManager pm = PresetPrintManager(printerName);
-            var core2 = new Core2(_defaultPrintFolder, new PrinterSettings { PrinterName = printerName }, _document, _logger);
-            if (!core2.IsValid())
+            PrintManager printManager = PresetPrintManager(printerName);
+            var sheetPrinter = new Core2(_defaultPrintFolder, new PrinterSettings { PrinterName = printerName }, _document, _logger);
+            if (!sheetPrinter.IsValid())
             {
                 _logger.LogWarning("Printer settings are invalid");
             }
             foreach (TitleBlockWrapper titleBlock in titleBlockWrappers)
             {
-                PrintSheetResult printResult = core2.PrintSheet(titleBlock, path, pm);
+                PrintSheetResult printResult = sheetPrinter.PrintSheet(titleBlock, path, printManager);
                 handler.HandlePrintResult(printResult, titleBlock);
                 cancellationToken.ThrowIfCancellationRequested();
-                index++;
             }
         }
         catch (OperationCanceledException)
@@ -151,10 +145,10 @@ public class Core
         {
             // Runs on success, cancel and error alike, so the user's print range comes back and
             // the temporary print setting never stays in the model.
-            PrintManager pm2 = _document.PrintManager;
-            pm2.PrintRange = _userPrintRange;
-            pm2.Apply();
-            DeletePrinterSettingsAfterPrint(Core2.TemporalPrinterSettingName);
+            PrintManager documentPrintManager = _document.PrintManager;
+            documentPrintManager.PrintRange = _userPrintRange;
+            documentPrintManager.Apply();
+            DeletePrinterSettingsAfterPrint(Core2.TemporaryPrintSettingName);
         }
 
         return handler;
@@ -194,23 +188,22 @@ public class Core
                 }
             }
 
-            System.Threading.Thread.Sleep(250);
+            Thread.Sleep(250);
         }
 
         // Raised when the file never appears or keeps growing within the timeout.
-        throw new System.TimeoutException("PDF was not completed: " + path);
+        throw new TimeoutException("PDF was not completed: " + path);
     }
 
     /// <summary>
     /// Наш временный принтер удаляем после печати
     /// </summary>
     /// <param name="printSettingName"></param>
-    private void DeletePrinterSettingsAfterPrint(String printSettingName)
+    private void DeletePrinterSettingsAfterPrint(string printSettingName)
     {
         var pm = _document.PrintManager;
         var setup = pm.PrintSetup;
 
-        // 1) берем все объекты типа Autodesk.Revit.DB.PrintSetting (БД)
         IEnumerable<PrintSetting> all;
 
         // 1) берем все объекты типа Autodesk.Revit.DB.PrintSetting (БД)

@@ -21,7 +21,7 @@ internal class Core2
     /// Name of the temporary saved print setting; Core deletes every setting containing it after
     /// printing.
     /// </summary>
-    internal const string TemporalPrinterSettingName = "8547A706-0B08-4B51-BA9E-7BACC89D958A";
+    internal const string TemporaryPrintSettingName = "8547A706-0B08-4B51-BA9E-7BACC89D958A";
 
     private readonly string defaultPrintFolder;
     private readonly PrinterSettings printerSettings;
@@ -44,19 +44,19 @@ internal class Core2
     private PaperSize? GetPaperSizeOld(double w, double h, out bool isReversed)
     {
         isReversed = false;
-        System.Collections.Generic.IEnumerable<System.Drawing.Printing.PaperSize> winPaperSizes =
+        IEnumerable<System.Drawing.Printing.PaperSize> winPaperSizes =
             printerSettings.PaperSizes.Cast<System.Drawing.Printing.PaperSize>();
 
         logger.LogInformation("win paper sizes {PaperSizes}", winPaperSizes.Select(x => x.PaperName));
 
         System.Drawing.Printing.PaperSize? winPaperSize =
-            winPaperSizes.FirstOrDefault(x => ux(x.Width) == w && ux(x.Height) == h);
+            winPaperSizes.FirstOrDefault(x => HundredthsOfInchToMm(x.Width) == w && HundredthsOfInchToMm(x.Height) == h);
         if (winPaperSize == null)
         {
             // Set before the second search, so it is true both for a rotated match and for no
             // match at all.
             isReversed = true;
-            winPaperSize = winPaperSizes.FirstOrDefault(x => ux(x.Width) == h && ux(x.Height) == w);
+            winPaperSize = winPaperSizes.FirstOrDefault(x => HundredthsOfInchToMm(x.Width) == h && HundredthsOfInchToMm(x.Height) == w);
         }
 
         if (winPaperSize == null)
@@ -64,35 +64,35 @@ internal class Core2
             return null;
         }
 
-        System.Collections.Generic.IEnumerable<PaperSize> revitPapeSizes =
+        IEnumerable<PaperSize> revitPaperSizes =
             doc.PrintManager.PaperSizes.Cast<PaperSize>();
         logger.LogInformation("revit paper sizes {PaperSizes}",
-            revitPapeSizes.Select(x => x.Name));
+            revitPaperSizes.Select(x => x.Name));
 
         // Windows and Revit sizes are linked only by identical paper name; a size present in
         // Windows but named differently in Revit yields null.
-        return revitPapeSizes
+        return revitPaperSizes
             .FirstOrDefault(x => x.Name == winPaperSize.PaperName);
     }
 
 
     private PaperSize? GetPaperSize(double w, double h)
     {
-        System.Collections.Generic.IEnumerable<System.Drawing.Printing.PaperSize> winPaperSizes =
+        IEnumerable<System.Drawing.Printing.PaperSize> winPaperSizes =
             printerSettings.PaperSizes.Cast<System.Drawing.Printing.PaperSize>();
         logger.LogInformation("win paper sizes {PaperSizes}", winPaperSizes.Select(x => x.PaperName));
         System.Drawing.Printing.PaperSize? winPaperSize =
-            winPaperSizes.FirstOrDefault(x => uy(x.Width) == w && uy(x.Height) == h)
-            ?? winPaperSizes.FirstOrDefault(x => uy(x.Width) == h && uy(x.Height) == w);
+            winPaperSizes.FirstOrDefault(x => HundredthsOfInchToMm(x.Width) == w && HundredthsOfInchToMm(x.Height) == h)
+            ?? winPaperSizes.FirstOrDefault(x => HundredthsOfInchToMm(x.Width) == h && HundredthsOfInchToMm(x.Height) == w);
         
         if (winPaperSize == null)
         {
             return null;
         }
         
-        System.Collections.Generic.IEnumerable<PaperSize> revitPapeSizes = doc.PrintManager.PaperSizes.Cast<PaperSize>();
-        logger.LogInformation("revit paper sizes {PaperSizes}", revitPapeSizes.Select(x => x.Name));
-        return revitPapeSizes
+        IEnumerable<PaperSize> revitPaperSizes = doc.PrintManager.PaperSizes.Cast<PaperSize>();
+        logger.LogInformation("revit paper sizes {PaperSizes}", revitPaperSizes.Select(x => x.Name));
+        return revitPaperSizes
             .FirstOrDefault(x => x.Name == winPaperSize.PaperName);
     }
 
@@ -103,9 +103,7 @@ internal class Core2
         // leaves them applied.
         printManager.Apply();
 
-        bool? isSuccess;
-        isSuccess = printResult.IsSuccess;
-        if (isSuccess.HasValue && !isSuccess.Value)
+        if (printResult.IsSuccess == false)
         {
             return printResult; // иначе исключение
         }
@@ -117,11 +115,11 @@ internal class Core2
         {
             // The folder listing before and after submission finds the file the driver wrote, for
             // printers that ignore PrintToFileName.
-            string[] filesWithoutNewOne = System.IO.Directory.GetFiles(folderPath);
+            string[] filesWithoutNewOne = Directory.GetFiles(folderPath);
             bool hasPrinted = printManager.SubmitPrint(titleBlock.ViewSheet);
             if (hasPrinted)
             {
-                string? newFile = System.IO.Directory
+                string? newFile = Directory
                     .GetFiles(folderPath)
                     .Except(filesWithoutNewOne)
                     .FirstOrDefault();
@@ -129,7 +127,7 @@ internal class Core2
                 {
                     // Only the first new file is moved; if the driver already wrote to
                     // PrintedPath, no new name appears and nothing moves.
-                    System.IO.File.Move(newFile, printResult.PrintedPath);
+                    File.Move(newFile, printResult.PrintedPath);
                 }
                 printResult.IsSuccess = true;
             }
@@ -213,12 +211,11 @@ internal class Core2
         printParams.UserDefinedMarginY = margins.Y;
 
         var printResult = new PrintSheetResult();
-        string? file = null;
 
         logger.LogInformation("is printer virtual {IsVirtual}", printManager.IsVirtual);
         printManager.PrintToFile = true;
         // Built after PrintToFile is set, since the extension depends on the printer name.
-        file = BuildFileName(revitTitleBlock, path, printManager);
+        string file = BuildFileName(revitTitleBlock, path, printManager);
         printManager.PrintToFileName = file;
         printResult.PrintedPath = file;
         return printResult;
@@ -241,10 +238,10 @@ internal class Core2
         // Without a folder there is nothing to list, and the name stays relative.
         string[] filesInDir = string.IsNullOrEmpty(path)
             ? new string[0]
-            : System.IO.Directory.GetFiles(path, fileName + "*", SearchOption.TopDirectoryOnly);
+            : Directory.GetFiles(path, fileName + "*", SearchOption.TopDirectoryOnly);
 
         IEnumerable<string> fileNames = filesInDir
-            .Select(System.IO.Path.GetFileName);
+            .Select(Path.GetFileName);
 
         int dupeCount = filesInDir.Length;
 
@@ -259,8 +256,8 @@ internal class Core2
             filePathWithoutExt = $"{fileName} ({i + 2})"; // note: no I++, we want to start at 2
         }
 
-        string PathWithFileExtension = filePathWithoutExt + "." + fileExtension;
-        string fullFilePath = System.IO.Path.Combine(path ?? "", PathWithFileExtension);
+        string pathWithFileExtension = filePathWithoutExt + "." + fileExtension;
+        string fullFilePath = Path.Combine(path ?? "", pathWithFileExtension);
         return fullFilePath;
     }
 
@@ -295,7 +292,7 @@ internal class Core2
     private string ReplaceInvalidChars(string filename)
     {
         // Each invalid file-name character becomes "_", e.g. "A/1" becomes "A_1".
-        return string.Join("_", filename.Split(System.IO.Path.GetInvalidFileNameChars()));
+        return string.Join("_", filename.Split(Path.GetInvalidFileNameChars()));
     }
 
     private void TrySaveSettings(PrintManager pm)
@@ -303,7 +300,7 @@ internal class Core2
         try
         {
             // Сохранение НАШЕГО временного принтера
-            pm.PrintSetup.SaveAs(TemporalPrinterSettingName);
+            pm.PrintSetup.SaveAs(TemporaryPrintSettingName);
         }
         catch (Autodesk.Revit.Exceptions.InvalidOperationException e) when (e.Message ==
                                                   "Save of the print setup was unsuccessful; this may be because the name is already in use.")
@@ -311,14 +308,9 @@ internal class Core2
         }
     }
 
-    internal static double ux(int x)
+    internal static double HundredthsOfInchToMm(int x)
     {
         // Hundredths of an inch to millimetres, rounded: 827 gives 210.
-        return Math.Round(x * 0.254);
-    }
-
-    internal static double uy(int x)
-    {
         return Math.Round(x * 0.254);
     }
 }

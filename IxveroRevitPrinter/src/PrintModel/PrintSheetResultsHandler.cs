@@ -27,8 +27,7 @@ public class PrintSheetResultsHandler
         printSheetResult.TitleBlockId = titleBlock.Id;
         _printSheetResults.Add(printSheetResult);
 
-        bool? success = printSheetResult.IsSuccess;
-        if (success.HasValue && success.Value)
+        if (printSheetResult.IsSuccess == true)
         {
             return;
         }

@@ -109,13 +109,13 @@ internal class TitleBlockWrapper
     
     internal double GetSheetSize(SheetSide sheetSide)
     {
-        var paramValue = sheetSide == SheetSide.Height
+        var sizeParameterId = sheetSide == SheetSide.Height
             ? BuiltInParameter.SHEET_HEIGHT
             : BuiltInParameter.SHEET_WIDTH;
-        var sheetHeight = TitleBlock.get_Parameter(paramValue);
+        var sizeParameter = TitleBlock.get_Parameter(sizeParameterId);
         // The parameter's own unit setting is used, so the result is in whatever display unit that
         // parameter carries.
-        return UnitUtilsWrapper.ConvertFromInternalUnits(sheetHeight.AsDouble(), sheetHeight);
+        return UnitUtilsWrapper.ConvertFromInternalUnits(sizeParameter.AsDouble(), sizeParameter);
     }
 
     private void GetSheetSizes(out double width, out double height)

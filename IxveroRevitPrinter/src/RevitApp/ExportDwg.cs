@@ -40,9 +40,6 @@ namespace Ixvero.RevitPrinter.RevitApp
             dwgExportOptions.MergedViews = true;
 
             int i = 0;
-            // Count() enumerates the lazy grouping once more; it is evaluated again in the foreach
-            // below.
-            int j = groupedViews.Count();
 
             // Snapshot of files already present, so the newly exported dwg can be told apart from
             // earlier output.
@@ -52,7 +49,7 @@ namespace Ixvero.RevitPrinter.RevitApp
             {
                 ct.ThrowIfCancellationRequested();
 
-                ElementId? sheetElementId = group.Key;
+                ElementId sheetElementId = group.Key;
                 var viewSheet = doc.GetElement<ViewSheet>(sheetElementId);
 
                 // Each group gets its own numbered subfolder, so exports with the same sheet name
@@ -63,7 +60,7 @@ namespace Ixvero.RevitPrinter.RevitApp
                 i++;
 
                 // Empty name prefix leaves the file name to Revit's own naming for the sheet.
-                if (doc.Export(folderPath, string.Empty, [(ElementId)sheetElementId], dwgExportOptions))
+                if (doc.Export(folderPath, string.Empty, [sheetElementId], dwgExportOptions))
                 {
                     var allFiles = Directory.GetFiles(folderPath);
                     // First throws if the export produced no new .dwg file. After the first group,
@@ -72,11 +69,11 @@ namespace Ixvero.RevitPrinter.RevitApp
                     var createdFile = allFiles.Except(files).First(x => x.EndsWith(".dwg", StringComparison.InvariantCultureIgnoreCase));
                     files = allFiles;
 
-                    foreach (var varElement in group)
+                    foreach (var titleBlock in group)
                     {
                         // First throws if a title block has no matching sheet entry in the
                         // response.
-                        projectParseResponse.Sheets.First(x => x.TitleBlockId == varElement.Id.GetValue()).DwgPath = createdFile;
+                        projectParseResponse.Sheets.First(x => x.TitleBlockId == titleBlock.Id.GetValue()).DwgPath = createdFile;
                     }
                 }
                 else

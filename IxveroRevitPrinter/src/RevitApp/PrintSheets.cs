@@ -16,7 +16,7 @@ namespace Ixvero.RevitPrinter.RevitApp
             _logger = logger;
         }
 
-        public List<string> GetAvalablePrinters()
+        public List<string> GetAvailablePrinters()
         {
             return PrintModel.Core.Printers;
         }

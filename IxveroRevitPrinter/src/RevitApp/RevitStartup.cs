@@ -32,8 +32,7 @@ namespace Ixvero.RevitPrinter.RevitApp
                 LargeImage = Resources.Images.PrintToPilot32Image,
             };
 
-            // The returned button is not used further.
-            PushButton selectPrintedSheets = pulldownButton.AddPushButton(buttonSettings);
+            pulldownButton.AddPushButton(buttonSettings);
             return Result.Succeeded;
         }
         PulldownButton GetPulldownButton(RibbonPanel panel, string buttonName, System.Reflection.Assembly assembly)

@@ -5,9 +5,9 @@ using RpcClient;
 
 namespace Ixvero.RevitPrinter.RevitApp
 {
-    public class WcfWrapper(PilotHttpClient pilotWcfClient, ILogger<WcfWrapper> logger) : IRpcClient
+    public class WcfWrapper(PilotHttpClient pilotHttpClient, ILogger<WcfWrapper> logger) : IRpcClient
     {
-        private readonly PilotHttpClient pilotWcfClient = pilotWcfClient;
+        private readonly PilotHttpClient pilotHttpClient = pilotHttpClient;
         private readonly ILogger<WcfWrapper> logger = logger;
 
         /// <summary>
@@ -17,7 +17,7 @@ namespace Ixvero.RevitPrinter.RevitApp
         {
             try
             {
-                pilotWcfClient.SendToPilot(data);
+                pilotHttpClient.SendToPilot(data);
             } 
             catch (Exception ex)
             {

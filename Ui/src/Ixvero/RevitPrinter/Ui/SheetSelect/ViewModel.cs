@@ -67,7 +67,7 @@ namespace Ixvero.RevitPrinter.Ui.SheetSelect
             this.userSettings = userSettings;
             this.logger = logger;
 
-            var printers = printSheets.GetAvalablePrinters();
+            var printers = printSheets.GetAvailablePrinters();
             string clawPdfPrinterName = "clawPDF";
             // PDF output needs both printer variants installed; if either is missing the dialog
             // falls back to XPS.
