@@ -14,7 +14,7 @@ namespace Ixvero.RevitPrinter.Ui.RpcView
     /// </summary>
     public partial class Dialog : UserControl
     {
-        private DialogModel select;
+        private DialogModel selected;
 
         /// <summary>
         /// A standalone topmost window that hosts this control when Show is called.
@@ -49,7 +49,7 @@ namespace Ixvero.RevitPrinter.Ui.RpcView
         {
             _pureWindow.Content = this;
             _pureWindow.ShowDialog();
-            return select;
+            return selected;
         }
 
         private void ListViewClientType_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -58,7 +58,7 @@ namespace Ixvero.RevitPrinter.Ui.RpcView
             {
                 // Any selection change closes the window immediately, so a single click picks the
                 // client.
-                select = e.AddedItems[0] as DialogModel;
+                selected = e.AddedItems[0] as DialogModel;
             }
 
             (Parent as Window)?.Close();

@@ -82,9 +82,9 @@ namespace Ixvero.RevitPrinter.Ui.SheetSelect
         public ICommand CollapseAllCommand =>
             _collapseAllCommand ?? (_collapseAllCommand = new CommandLight(_ =>
             {
-                foreach (var treeViewAllChild in _allNodes)
+                foreach (var node in _allNodes)
                 {
-                    treeViewAllChild.IsExpanded = false;
+                    node.IsExpanded = false;
                 }
             }));
 
@@ -167,9 +167,9 @@ namespace Ixvero.RevitPrinter.Ui.SheetSelect
         public ICommand SelectAllCommand =>
             _selectAllCommand ?? (_selectAllCommand = new CommandLight(_ =>
             {
-                foreach (var treeViewAllChild in _allNodes)
+                foreach (var node in _allNodes)
                 {
-                    treeViewAllChild.IsChecked = true;
+                    node.IsChecked = true;
                 }
             }));
 
@@ -191,18 +191,18 @@ namespace Ixvero.RevitPrinter.Ui.SheetSelect
         public ICommand UnCollapseAllCommand =>
             _unCollapseAllCommand ?? (_unCollapseAllCommand = new CommandLight(_ =>
             {
-                foreach (var treeViewAllChild in _allNodes)
+                foreach (var node in _allNodes)
                 {
-                    treeViewAllChild.IsExpanded = true;
+                    node.IsExpanded = true;
                 }
             }));
 
         public ICommand UnSelectAllCommand =>
             _unSelectAllCommand ?? (_unSelectAllCommand = new CommandLight(_ =>
             {
-                foreach (var treeViewAllChild in _allNodes)
+                foreach (var node in _allNodes)
                 {
-                    treeViewAllChild.IsChecked = false;
+                    node.IsChecked = false;
                 }
             }));
 
@@ -219,11 +219,11 @@ namespace Ixvero.RevitPrinter.Ui.SheetSelect
         {
             // Keys are copied to an array first because removing entries while enumerating the
             // dictionary would throw.
-            foreach (var str in parameters.Keys.ToArray())
+            foreach (var key in parameters.Keys.ToArray())
             {
-                if (string.IsNullOrWhiteSpace(parameters[str]))
+                if (string.IsNullOrWhiteSpace(parameters[key]))
                 {
-                    parameters.Remove(str);
+                    parameters.Remove(key);
                 }
             }
         }
@@ -232,39 +232,39 @@ namespace Ixvero.RevitPrinter.Ui.SheetSelect
         {
             // Children are processed before their parent, so a folder's visibility is decided from
             // subnodes whose visibility is already final.
-            foreach (Node childrenNode in childrenNodes)
+            foreach (Node childNode in childrenNodes)
             {
-                if (childrenNode.SubNodes.Any())
+                if (childNode.SubNodes.Any())
                 {
-                    CheckIfEmpty(childrenNode.SubNodes);
+                    CheckIfEmpty(childNode.SubNodes);
                 }
 
-                switch (childrenNode.Type)
+                switch (childNode.Type)
                 {
                     case NodeType.Head:
-                        childrenNode.IsExpanded = true;
-                        childrenNode.IsVisible = true;
+                        childNode.IsExpanded = true;
+                        childNode.IsVisible = true;
                         break;
                     case NodeType.Folder:
-                        bool flag = childrenNode.SubNodes.Any(z => z.IsVisible);
-                        childrenNode.IsVisible = flag;
-                        childrenNode.IsExpanded = flag;
+                        bool hasVisibleSubNodes = childNode.SubNodes.Any(z => z.IsVisible);
+                        childNode.IsVisible = hasVisibleSubNodes;
+                        childNode.IsExpanded = hasVisibleSubNodes;
                         break;
                     case NodeType.Sheet:
                         // A matching sheet-level node reveals all its children even if they did
                         // not match the search themselves.
-                        if (childrenNode.IsVisible)
+                        if (childNode.IsVisible)
                         {
-                            foreach (Node subNode in childrenNode.SubNodes)
+                            foreach (Node subNode in childNode.SubNodes)
                             {
                                 subNode.IsVisible = true;
                             }
                         }
                         else
                         {
-                            bool flag1 = childrenNode.SubNodes.Any(z => z.IsVisible);
-                            childrenNode.IsVisible = flag1;
-                            childrenNode.IsExpanded = flag1;
+                            bool hasVisibleSheetSubNodes = childNode.SubNodes.Any(z => z.IsVisible);
+                            childNode.IsVisible = hasVisibleSheetSubNodes;
+                            childNode.IsExpanded = hasVisibleSheetSubNodes;
                         }
 
                         break;
@@ -278,11 +278,11 @@ namespace Ixvero.RevitPrinter.Ui.SheetSelect
         /// </summary>
         private void DetectSheets()
         {
-            foreach (Node allNode in _allNodes)
+            foreach (Node node in _allNodes)
             {
-                if (allNode.Parent != null)
+                if (node.Parent != null)
                 {
-                    allNode.Parent.Type = NodeType.Sheet;
+                    node.Parent.Type = NodeType.Sheet;
                 }
             }
         }
@@ -350,15 +350,15 @@ namespace Ixvero.RevitPrinter.Ui.SheetSelect
 
                     // Parent is set only for sheets placed under a folder; DetectSheets relies on
                     // it to retype that folder.
-                    var node1 = new Node(sheet.SheetNumber + ": " + sheet.SheetName, NodeType.TitleBlock, sheet) { Parent = parent };
-                    _allNodes.Add(node1);
-                    parent.SubNodes.Add(node1);
+                    var sheetNode = new Node(sheet.SheetNumber + ": " + sheet.SheetName, NodeType.TitleBlock, sheet) { Parent = parent };
+                    _allNodes.Add(sheetNode);
+                    parent.SubNodes.Add(sheetNode);
                 }
                 else
                 {
-                    var node2 = new Node(sheet.SheetNumber + ": " + sheet.SheetName, NodeType.TitleBlock, sheet);
-                    _allNodes.Add(node2);
-                    node.SubNodes.Add(node2);
+                    var sheetNode = new Node(sheet.SheetNumber + ": " + sheet.SheetName, NodeType.TitleBlock, sheet);
+                    _allNodes.Add(sheetNode);
+                    node.SubNodes.Add(sheetNode);
                 }
             }
 
@@ -370,9 +370,9 @@ namespace Ixvero.RevitPrinter.Ui.SheetSelect
         }
         private void SearchByText(string value)
         {
-            foreach (Node allNode in _allNodes)
+            foreach (Node node in _allNodes)
             {
-                allNode.IsVisible = Contains(allNode.Title, value);
+                node.IsVisible = Contains(node.Title, value);
             }
         }
 
@@ -457,8 +457,6 @@ namespace Ixvero.RevitPrinter.Ui.SheetSelect
             DwgInProgress = false;
             ExecutionStatus = "Статус: Отправка в Пилот ...";
 
-            var dialogsCanceled = printSheetsResult.DialogsCanceled; 
-
             // Nothing is sent when no sheet printed successfully.
             if (!printSheetsResult.PrintedSheets.Any(x => x.IsSuccess == true))
             {
@@ -491,10 +489,10 @@ namespace Ixvero.RevitPrinter.Ui.SheetSelect
             userSettings.ExportOption = ExportOptionName;
             this.userSettings.Save(userSettings);
         }
-        public void SetSheets(ProjectParseResponse ppr, IList<string> allExportOptionsNames)
+        public void SetSheets(ProjectParseResponse projectParseResponse, IList<string> allExportOptionsNames)
         {
             var settings = userSettings.Load();
-            _projectParseResponse = ppr;
+            _projectParseResponse = projectParseResponse;
             List<SheetParseResponse> sheets = _projectParseResponse.Sheets;
             var list = InitNode(sheets);
 
