@@ -8,11 +8,11 @@ namespace HttpServer
     [RoutePrefix("api/v1/plugin")]
     public sealed class PluginController : ApiController
     {
-        private readonly IAppModel serviceHandler;
+        private readonly IAppModel appModel;
 
-        public PluginController(IAppModel serviceHandler)
+        public PluginController(IAppModel appModel)
         {
-            this.serviceHandler = serviceHandler;
+            this.appModel = appModel;
         }
 
         [HttpGet]
@@ -36,7 +36,7 @@ namespace HttpServer
 
             // Sheet creation runs on the request thread, so the response is sent only after it
             // returns.
-            serviceHandler.CreateSheets(request);
+            appModel.CreateSheets(request);
                       
             var response = new PostResponse { Success = true, Message = request.FilePath };            
             return Ok(response);

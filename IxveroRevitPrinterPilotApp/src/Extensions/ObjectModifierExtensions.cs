@@ -41,13 +41,13 @@ namespace Ixvero.RevitPrinter.PilotApp.Extensions
         /// </summary>
         public static void ReCreateLink(this IObjectModifier modifier, Guid id1, Guid id2)
         {
-            var b = modifier.EditById(id1);
-            var o = b.DataObject;
+            var builder = modifier.EditById(id1);
+            var dataObject = builder.DataObject;
             // Only relations of type Link are removed; other relation types on the object stay.
-            var rels = o.Relations.Where(x => x.Type == ObjectRelationType.Link);
+            var rels = dataObject.Relations.Where(x => x.Type == ObjectRelationType.Link);
             foreach (var rel in rels)
             {
-                modifier.RemoveLink(o, rel);
+                modifier.RemoveLink(dataObject, rel);
             }
             var linkId = Guid.NewGuid();
             var linkName = linkId.ToString();

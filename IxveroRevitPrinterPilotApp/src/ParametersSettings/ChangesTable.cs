@@ -27,7 +27,7 @@ namespace Ixvero.RevitPrinter.PilotApp.ParametersSettings
 		/// </summary>
 		internal ChangeRow GetLatestNotEmptyChange(SheetParseResponse sheet, List<string> order)
 		{
-			RemoveAll(changeParam => changeParam.GetAsList().TrueForAll(param => string.IsNullOrWhiteSpace(param)));
+			RemoveAll(changeRow => changeRow.GetAsList().TrueForAll(param => string.IsNullOrWhiteSpace(param)));
 
 			if (Count == 0)
 			{
@@ -58,9 +58,9 @@ namespace Ixvero.RevitPrinter.PilotApp.ParametersSettings
 			// Entries must be digit strings, as GetOrder returns them; int.Parse throws on
 			// anything else, including an empty entry. Passes run from the last entry to the
 			// first.
-			foreach (int param in order.Select(int.Parse).Reverse())
+			foreach (int column in order.Select(int.Parse).Reverse())
 			{
-				orderedChanges = OrderByNumber(orderedChanges, param, sheet);
+				orderedChanges = OrderByNumber(orderedChanges, column, sheet);
 			}
 			return orderedChanges.Last();
 		}
@@ -71,10 +71,10 @@ namespace Ixvero.RevitPrinter.PilotApp.ParametersSettings
 
 		private string GetValueOrMinInt(string key, SheetParseResponse sheet)
 		{
-			string v = sheet.SheetParameters.GetValueOrDefault(key ?? "");
-			if (!string.IsNullOrWhiteSpace(v))
+			string value = sheet.SheetParameters.GetValueOrDefault(key ?? "");
+			if (!string.IsNullOrWhiteSpace(value))
 			{
-				return v;
+				return value;
 			}
 			// Blank or missing values become "-2147483648".
 			return int.MinValue.ToString();

@@ -38,8 +38,7 @@ namespace Ixvero.RevitPrinter.PilotApp.Services
                 .ToList();
 
             // Wait blocks a pool thread until the sequence ends, keeping the caller's thread free.
-            var task = Task<IDataObject>.Factory.StartNew(() => observableList.Wait().ToList().FirstOrDefault());
-            return task;
+            return Task<IDataObject>.Factory.StartNew(() => observableList.Wait().ToList().FirstOrDefault());
         }
 
         public async Task<List<IDataObject>> LoadObjects(IEnumerable<Guid> ids)
@@ -60,8 +59,7 @@ namespace Ixvero.RevitPrinter.PilotApp.Services
                 .ToList();
 
             // Result order follows load order, not the order of the given ids.
-            var task = Task.Factory.StartNew(() => observableList.Wait().ToList());
-            return task;
+            return Task.Factory.StartNew(() => observableList.Wait().ToList());
         }
     }
 }

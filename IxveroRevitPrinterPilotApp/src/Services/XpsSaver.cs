@@ -69,7 +69,7 @@ namespace Ixvero.RevitPrinter.PilotApp.Services
             if (Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) is { } userProfile)
             {
                 var cfgPath = Path.Combine(userProfile, ".ixvero", "RevitToPilotPrinter", "pilot logger.cfg");
-                var config = LogManager.Setup()
+                LogManager.Setup()
                     .LoadConfigurationFromFile(cfgPath, optional: true);
             }
         }
@@ -137,7 +137,7 @@ namespace Ixvero.RevitPrinter.PilotApp.Services
                 return null;
             foreach (var paramName in change.GetAsList().Where(x => x != null))
             {
-                var ok = sheet.SheetParameters.TryGetValue(paramName, out var changeReason);
+                sheet.SheetParameters.TryGetValue(paramName, out var changeReason);
                 if (!string.IsNullOrWhiteSpace(changeReason))
                 {
                     snapshotReason = string.Join(", ", snapshotReason, changeReason);
@@ -177,7 +177,7 @@ namespace Ixvero.RevitPrinter.PilotApp.Services
         /// from the sheet into change_parameter_1, _2, and so on. Blank entries do not consume an
         /// index: a row of ["a", "", "b"] yields change_parameter_1 and change_parameter_2.
         /// </summary>
-        private void GetChangeName_MagicFunction(ChangeRow higherChange)
+        private void AddChangeParameterRules(ChangeRow higherChange)
         {
             var curChangeIndex = 1;
             if (higherChange != null)
@@ -200,14 +200,13 @@ namespace Ixvero.RevitPrinter.PilotApp.Services
         /// Matches by the stored full-name attribute, not by title, because the title holds the
         /// short name and may repeat.
         /// </summary>
-        private async Task<IDataObject> GetDwgCondidateAsync(IEnumerable<Guid> storageFiles, string dwgFileName)
+        private async Task<IDataObject> GetDwgCandidateAsync(IEnumerable<Guid> storageFiles, string dwgFileName)
         {
             var files = await _loader.LoadObjects(storageFiles);
             var candidate = files.Where(
                     x =>  x.Attributes.ContainsKey(DwgFullNameAttributeKey) && x.Attributes[DwgFullNameAttributeKey].ToString() == dwgFileName
                 );
-            var first = GetFirstEditable(candidate);
-            return first;
+            return GetFirstEditable(candidate);
         }
 
         /// <summary>
@@ -253,7 +252,7 @@ namespace Ixvero.RevitPrinter.PilotApp.Services
                 string dwgStorageShortName = _dwgNameFactory.CreateShortName(dwgShortName);
                 string dwgStorageFullName = _dwgNameFactory.CreateName(dwgShortName);
 
-                var dwgCandidate = await GetDwgCondidateAsync(storageFiles, dwgStorageFullName);
+                var dwgCandidate = await GetDwgCandidateAsync(storageFiles, dwgStorageFullName);
                 var newObjectId = Guid.NewGuid();
                 IObjectBuilder builder;
                 // A matching editable file found by full name gets a new snapshot with the
@@ -446,35 +445,35 @@ namespace Ixvero.RevitPrinter.PilotApp.Services
                     var doc = PickSheetObject(children, sheet);
                     IObjectBuilder builder = null;
                     var isNewCandidate = false;
-                    var stopTring = false;
+                    var stopTrying = false;
                     var skipThis = false;
                     if (doc == null)
                     {
                         (doc, builder) = CreateSheetObject(parent, pilotDocumentType, sheet);
                         isNewCandidate = true;
-                        stopTring = true;
+                        stopTrying = true;
                     }
 
                     // Loops until the user picks Skip or NewDocument or the access check passes.
                     // TryOnce only repeats the check, so without a change of rights the dialog
                     // keeps coming back.
-                    while (!stopTring && (_repo.GetMyCurrentAccess(doc) & AccessLevel.Edit) == 0)
+                    while (!stopTrying && (_repo.GetMyCurrentAccess(doc) & AccessLevel.Edit) == 0)
                     {
-                        var descision =
+                        var decision =
                             new Views.CustomMessageBox("Недостаточно прав", "Нет прав для документа " + doc.DisplayName,
                                 Views.Icon.WarningIcon).Show();
-                        switch (descision)
+                        switch (decision)
                         {
                             case Views.MessageBoxResult.TryOnce:
                                 break;
                             case Views.MessageBoxResult.Skip:
-                                stopTring = true;
+                                stopTrying = true;
                                 skipThis = true;
                                 break;
                             case Views.MessageBoxResult.NewDocument:
                                 (doc, builder) = CreateSheetObject(parent, pilotDocumentType, sheet);
                                 isNewCandidate = true;
-                                stopTring = true;
+                                stopTrying = true;
                                 break;
                         }
                     }
@@ -584,7 +583,7 @@ namespace Ixvero.RevitPrinter.PilotApp.Services
             // Each sheet starts from the configured rules, so change rules added for an earlier
             // sheet neither reach this one nor pile up in the settings.
             _rules = new List<ParamToAttrRule>(_settings.Rules);
-            GetChangeName_MagicFunction(change);
+            AddChangeParameterRules(change);
             foreach (var rule in _rules)
             {
                 rule.GetValue(sheet);
@@ -595,7 +594,7 @@ namespace Ixvero.RevitPrinter.PilotApp.Services
             // wins; if all are blank, the first is kept so the attribute is still written
             // (possibly empty).
             var duplicates = _rules.GroupBy(x=>x.CheckAttrName()).ToList();
-            List<ParamToAttrRule> res = new(duplicates.Count());
+            List<ParamToAttrRule> res = new(duplicates.Count);
             foreach (var duplicate in duplicates)
             {
                 var groupWithValue = duplicate.LastOrDefault(x => !string.IsNullOrWhiteSpace(x.Cache));

@@ -62,14 +62,14 @@ namespace Ixvero.RevitPrinter.PilotApp.ViewModels
             SetSettings();
 
             // Сохранение настроек при внесении изменений
-            PropertyChanged += SaveJsonOnRulesChanged;
-            if (Rules != null) Rules.CollectionChanged += SaveJsonOnRulesChanged;
-            if (AllowedTypes != null) AllowedTypes.CollectionChanged += SaveJsonOnRulesChanged;
-            if (Changes != null) Changes.PropertyChanged += SaveJsonOnRulesChanged;
-            if (ChangesTable != null) ChangesTable.CollectionChanged += SaveJsonOnRulesChanged;
-            if (ParamsOrder != null) ParamsOrder.CollectionChanged += SaveJsonOnRulesChanged;
+            PropertyChanged += SaveJsonOnChange;
+            if (Rules != null) Rules.CollectionChanged += SaveJsonOnChange;
+            if (AllowedTypes != null) AllowedTypes.CollectionChanged += SaveJsonOnChange;
+            if (Changes != null) Changes.PropertyChanged += SaveJsonOnChange;
+            if (ChangesTable != null) ChangesTable.CollectionChanged += SaveJsonOnChange;
+            if (ParamsOrder != null) ParamsOrder.CollectionChanged += SaveJsonOnChange;
 
-            // Set last. Until then SaveJsonOnRulesChanged returns without writing.
+            // Set last. Until then SaveJsonOnChange returns without writing.
             _isLoaded = true;
         }
 
@@ -130,7 +130,7 @@ namespace Ixvero.RevitPrinter.PilotApp.ViewModels
                            new CommandLight(
                                _ =>
                                {
-                                   DeleteNewType();
+                                   DeleteSelectedType();
                                },
                                _ => selectedType != null));
             }
@@ -306,24 +306,24 @@ namespace Ixvero.RevitPrinter.PilotApp.ViewModels
         {
             var newChangeRow = new ChangeRow();
             ChangesTable.Add(newChangeRow);
-            newChangeRow.PropertyChanged += SaveJsonOnRulesChanged;
+            newChangeRow.PropertyChanged += SaveJsonOnChange;
         }
 
         private void HandleNewRule()
         {
             var newRule = new ParamToAttrRule();
             Rules.Add(newRule);
-            newRule.PropertyChanged += SaveJsonOnRulesChanged;
+            newRule.PropertyChanged += SaveJsonOnChange;
         }
 
         private void HandleNewType()
         {
             var newType = new AllowedType();
             AllowedTypes.Add(newType);
-            newType.PropertyChanged += SaveJsonOnRulesChanged;
+            newType.PropertyChanged += SaveJsonOnChange;
         }
 
-        private void DeleteNewType()
+        private void DeleteSelectedType()
         {
             if (selectedType != null)
                 AllowedTypes.Remove(selectedType);
@@ -338,27 +338,27 @@ namespace Ixvero.RevitPrinter.PilotApp.ViewModels
         {
             var newRules = JsonConvert.DeserializeObject<List<ParamToAttrRule>>(Clipboard.GetText());
             Rules = new ObservableCollection<ParamToAttrRule>(newRules);
-            Rules.CollectionChanged += SaveJsonOnRulesChanged;
+            Rules.CollectionChanged += SaveJsonOnChange;
             SubscribeRules();
         }
 
         /// <summary>
         /// The two overloads let collection events and property events reach the same save method.
         /// </summary>
-        private void SaveJsonOnRulesChanged(object sender, NotifyCollectionChangedEventArgs e)
+        private void SaveJsonOnChange(object sender, NotifyCollectionChangedEventArgs e)
         {
-            SaveJsonOnRulesChanged();
+            SaveJsonOnChange();
         }
 
-        private void SaveJsonOnRulesChanged(object? sender, PropertyChangedEventArgs e)
+        private void SaveJsonOnChange(object? sender, PropertyChangedEventArgs e)
         {
-            SaveJsonOnRulesChanged();
+            SaveJsonOnChange();
         }
 
         /// <summary>
         /// Serializes the complete settings on every call, not just the part that changed.
         /// </summary>
-        private void SaveJsonOnRulesChanged()
+        private void SaveJsonOnChange()
         {
             if (!_isLoaded)
                 return;
@@ -384,12 +384,12 @@ namespace Ixvero.RevitPrinter.PilotApp.ViewModels
 
         private void SetSettings()
         {
-            var provider = _settingValueProvider.GetValue();
+            var json = _settingValueProvider.GetValue();
 
             // The JSON literal null deserializes to no settings, so every property then takes its
             // default.
-            if (string.IsNullOrWhiteSpace(provider))
-                provider = "null";
+            if (string.IsNullOrWhiteSpace(json))
+                json = "null";
 
             Settings settings = null;
             // On malformed JSON the settings stay null and defaults apply. Other Json.NET
@@ -397,7 +397,7 @@ namespace Ixvero.RevitPrinter.PilotApp.ViewModels
             // the constructor.
             try
             {
-                settings = JsonConvert.DeserializeObject<Settings>(provider);
+                settings = JsonConvert.DeserializeObject<Settings>(json);
             }
             catch (JsonReaderException)
             { }
@@ -426,9 +426,9 @@ namespace Ixvero.RevitPrinter.PilotApp.ViewModels
 
         private void SubscribeAllowedTypes()
         {
-            foreach (var types in AllowedTypes)
+            foreach (var type in AllowedTypes)
             {
-                types.PropertyChanged += SaveJsonOnRulesChanged;
+                type.PropertyChanged += SaveJsonOnChange;
             }
         }
 
@@ -436,7 +436,7 @@ namespace Ixvero.RevitPrinter.PilotApp.ViewModels
         {
             foreach (var changeRow in ChangesTable)
             {
-                changeRow.PropertyChanged += SaveJsonOnRulesChanged;
+                changeRow.PropertyChanged += SaveJsonOnChange;
             }
         }
 
@@ -444,7 +444,7 @@ namespace Ixvero.RevitPrinter.PilotApp.ViewModels
         {
             foreach (var rule in Rules)
             {
-                rule.PropertyChanged += SaveJsonOnRulesChanged;
+                rule.PropertyChanged += SaveJsonOnChange;
             }
         }
     }
