@@ -16,7 +16,7 @@ internal static class UnitUtilsWrapper
     /// so public methods never branch on version at call time.
     /// </summary>
     private static readonly Func<double, ForgeTypeIdWrapper, double> _ConvertFromInternalUnits;
-    private static readonly Func<double, Parameter, double> _ConvertFromInternalUnits2;
+    private static readonly Func<double, Parameter, double> _ConvertParameterFromInternalUnits;
     private static readonly Func<double, object, ForgeTypeIdWrapper, double> _Convert;
     private static readonly Func<Units, ForgeTypeIdWrapper, FormatOptions> _GetFormatOptions;
     private static readonly Func<FormatOptions, object> _GetUnitTypeId;
@@ -38,28 +38,28 @@ internal static class UnitUtilsWrapper
             {
                 // On the older API the wrapper's LegacyName must match a DisplayUnitType enum
                 // field name, otherwise GetField returns null and GetValue throws.
-                object unitTypeId2 = displayUnitType.GetField(unitTypeId.LegacyName).GetValue(displayUnitType);
+                object displayUnit = displayUnitType.GetField(unitTypeId.LegacyName).GetValue(displayUnitType);
                 return (double)typeof(UnitUtils).GetMethod("ConvertFromInternalUnits").Invoke(null, new[]
-                    { value, unitTypeId2 });
+                    { value, displayUnit });
             };
 
-            _ConvertFromInternalUnits2 = (value, parameter) =>
+            _ConvertParameterFromInternalUnits = (value, parameter) =>
             {
                 // ReSharper disable once PossibleNullReferenceException
-                object displayUnitType2 = typeof(Parameter).GetProperty("DisplayUnitType").GetValue(parameter);
+                object parameterDisplayUnit = typeof(Parameter).GetProperty("DisplayUnitType").GetValue(parameter);
                 return (double)typeof(UnitUtils).GetMethod("ConvertFromInternalUnits").Invoke(null, new[]
-                    { value, displayUnitType2 });
+                    { value, parameterDisplayUnit });
             };
 
             // The current unit is passed through untouched, so on the older API it must already be
             // a DisplayUnitType value and on the newer one a ForgeTypeId.
             _Convert = (value, currentUnitTypeId, desiredUnitTypeId) =>
             {
-                object desiredUnitTypeId2 =
+                object desiredDisplayUnit =
                     displayUnitType.GetField(desiredUnitTypeId.LegacyName).GetValue(displayUnitType);
                 // The dynamic casts let overload resolution happen at run time against whichever
                 // Convert signature the loaded API offers.
-                return UnitUtils.Convert(value, (dynamic)currentUnitTypeId, (dynamic)desiredUnitTypeId2);
+                return UnitUtils.Convert(value, (dynamic)currentUnitTypeId, (dynamic)desiredDisplayUnit);
             };
 
             _GetFormatOptions = (units, specTypeId) =>
@@ -76,37 +76,37 @@ internal static class UnitUtilsWrapper
         else
         {
             // Новый API
-            _ConvertFromInternalUnits = (value, unitTypeId2) =>
+            _ConvertFromInternalUnits = (value, unitTypeId) =>
             {
                 // PropertyName must name a static property of UnitTypeId; a missing name yields
                 // null from GetProperty and the call throws.
-                object unitTypeId3 = unitTypeIdType.GetProperty(unitTypeId2.PropertyName).GetValue(null);
+                object forgeUnitTypeId = unitTypeIdType.GetProperty(unitTypeId.PropertyName).GetValue(null);
                 // The parameter types are given explicitly so the ForgeTypeId overload is picked
                 // over any other ConvertFromInternalUnits overload.
                 return (double)typeof(UnitUtils).GetMethod("ConvertFromInternalUnits", new[] { typeof(double), forgeTypeIdType })
-                    .Invoke(null, new[] { value, unitTypeId3 });
+                    .Invoke(null, new[] { value, forgeUnitTypeId });
             };
 
-            _ConvertFromInternalUnits2 = (value, unitTypeId2) =>
+            _ConvertParameterFromInternalUnits = (value, parameter) =>
             {
                 // ReSharper disable once PossibleNullReferenceException
-                object displayUnitTypeId = typeof(Parameter).GetMethod("GetUnitTypeId").Invoke(unitTypeId2, Array.Empty<object>());
+                object displayUnitTypeId = typeof(Parameter).GetMethod("GetUnitTypeId").Invoke(parameter, Array.Empty<object>());
                 return (double)typeof(UnitUtils).GetMethod("ConvertFromInternalUnits", new[] { typeof(double), forgeTypeIdType })
                     .Invoke(null, new[] { value, displayUnitTypeId });
             };
 
             _Convert = (value, sourceUnitTypeId, targetUnitTypeId) =>
             {
-                object targetUnitTypeId2 = unitTypeIdType
+                object forgeTargetUnitTypeId = unitTypeIdType
                     .GetProperty(targetUnitTypeId.PropertyName).GetValue(null);
-                return UnitUtils.Convert(value, (dynamic)sourceUnitTypeId, (dynamic)targetUnitTypeId2);
+                return UnitUtils.Convert(value, (dynamic)sourceUnitTypeId, (dynamic)forgeTargetUnitTypeId);
             };
 
             _GetFormatOptions = (units, specTypeId) =>
             {
                 // PropertyName must name a static property of SpecTypeId.
-                object specTypeId2 = specTypeIdType.GetProperty(specTypeId.PropertyName).GetValue(null);
-                return ((dynamic)units).GetFormatOptions((dynamic)specTypeId2);
+                object forgeSpecTypeId = specTypeIdType.GetProperty(specTypeId.PropertyName).GetValue(null);
+                return ((dynamic)units).GetFormatOptions((dynamic)forgeSpecTypeId);
             };
 
             _GetUnitTypeId = formatOptions =>
@@ -132,7 +132,7 @@ internal static class UnitUtilsWrapper
     /// </summary>
     public static double ConvertFromInternalUnits(double value, Parameter parameter)
     {
-        return _ConvertFromInternalUnits2(value, parameter);
+        return _ConvertParameterFromInternalUnits(value, parameter);
     }
 
     /// <summary>

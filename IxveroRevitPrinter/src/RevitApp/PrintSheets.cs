@@ -31,12 +31,12 @@ namespace Ixvero.RevitPrinter.RevitApp
             // same way.
             var document = _revitContext.CommandData.Application.ActiveUIDocument.Document;
 
-            using var t = new Transaction(document, "Умная печать в Пилот");
-            t.Start();
+            using var transaction = new Transaction(document, "Умная печать в Пилот");
+            transaction.Start();
 
             var core = new PrintModel.Core(document, folderPath, _logger);
             var result = core.PrintByTitleBlocks(printerName, sheets, folderPath, ct);
-            t.Commit();
+            transaction.Commit();
 
             return new PrintSheetsResult(result.OperationCanceled,
                 result.DialogsCanceled,

@@ -13,10 +13,10 @@ namespace Ixvero.RevitPrinter.PilotApp.Extensions
         /// </summary>
         public static async Task<List<IDataObject>> LoadChildren(this SynchroLoader loader, IDataObject root)
         {
-            var ret = new List<IDataObject>();
+            var children = new List<IDataObject>();
             await loader.LoadObject(root.Id).ConfigureAwait(false);
-            ret.AddRange(await loader.LoadObjects(root.Children).ConfigureAwait(false));
-            return ret;
+            children.AddRange(await loader.LoadObjects(root.Children).ConfigureAwait(false));
+            return children;
         }
     }
 }

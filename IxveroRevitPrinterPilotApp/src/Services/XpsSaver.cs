@@ -536,11 +536,11 @@ namespace Ixvero.RevitPrinter.PilotApp.Services
             var objectBuilder = _modifier
                 .Edit(dataObject);
             var memoryStream = new MemoryStream();
-            var x = XElement.Parse(xamlObject);
+            var xaml = XElement.Parse(xamlObject);
             using (var streamWriter = new StreamWriter(memoryStream))
             {
                 
-                streamWriter.Write(x.ToString());
+                streamWriter.Write(xaml.ToString());
                 streamWriter.Flush();
 
                 var glElement = new GraphicLayerService()
@@ -594,15 +594,15 @@ namespace Ixvero.RevitPrinter.PilotApp.Services
             // wins; if all are blank, the first is kept so the attribute is still written
             // (possibly empty).
             var duplicates = _rules.GroupBy(x=>x.CheckAttrName()).ToList();
-            List<ParamToAttrRule> res = new(duplicates.Count);
+            List<ParamToAttrRule> rulesToWrite = new(duplicates.Count);
             foreach (var duplicate in duplicates)
             {
                 var groupWithValue = duplicate.LastOrDefault(x => !string.IsNullOrWhiteSpace(x.Cache));
                 groupWithValue ??= duplicate.First();
-                res.Add(groupWithValue);
+                rulesToWrite.Add(groupWithValue);
             }
             
-            foreach (var rule in res)
+            foreach (var rule in rulesToWrite)
             {
                 SetRuleByParamSource(doc, rule);
             }
